@@ -307,7 +307,7 @@ namespace FastFormatter
         /// Non-formattable top-level projects are searched as containers, so projects inside
         /// solution folders are still found.
         /// </summary>
-        private void AddProjects()
+        internal void AddProjects()
         {
             Projects projects = applicationObject.Solution.Projects;
             foreach (Project project in projects)

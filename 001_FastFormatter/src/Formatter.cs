@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using EnvDTE;
 using EnvDTE80;
-using MacGen = Microsoft.Samples.VisualStudio.MacroCommandWindow.Commands;
 
 namespace FastFormatter
 {

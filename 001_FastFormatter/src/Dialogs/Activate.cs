@@ -66,7 +66,6 @@ namespace FastFormatter.Dialogs
             // 
             // btnOK
             // 
-            this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btnOK.Location = new System.Drawing.Point(120, 144);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(75, 23);
@@ -141,6 +140,9 @@ namespace FastFormatter.Dialogs
                         string message = string.Format("Your serial number has been accepted. Thank you for purchasing\n");
                         MessageBox.Show(Parent, message, "Fast Formatter", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     }
+                    // Set here, not on the button: Mono closes a modal form as soon as a button
+                    // sets its result, before the Click handler can refuse.
+                    DialogResult = DialogResult.OK;
                 }
                 else
                 {
