@@ -448,9 +448,17 @@ namespace DevEnv
         {
             get
             {
-                HostWindow window = this.host.WindowList.FirstOrDefault(w => w.FileName == this.fullPath);
+                HostWindow window = this.OpenedWindow;
                 return window == null ? null : window.Document;
             }
+        }
+
+        /// <summary>
+        /// The window this file is open in, or null.
+        /// </summary>
+        private HostWindow OpenedWindow
+        {
+            get { return this.host.WindowList.FirstOrDefault(w => w.FileName == this.fullPath); }
         }
 
         /// <summary>
@@ -495,7 +503,7 @@ namespace DevEnv
             {
                 return null;
             }
-            HostWindow window = this.host.WindowList.FirstOrDefault(w => w.FileName == this.fullPath);
+            HostWindow window = this.OpenedWindow;
             if (window == null)
             {
                 window = new HostWindow(this.host, this);
