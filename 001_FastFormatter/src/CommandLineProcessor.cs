@@ -230,13 +230,15 @@ namespace FastFormatter
                 {
                     try
                     {
-                        StreamReader reader = new StreamReader(configFilePath);
-                        doc = new XmlDocument();
-                        // A null resolver keeps the loader from fetching external DTDs or entities
-                        // referenced by the file.
-                        doc.XmlResolver = null;
-                        doc.Load(reader);
-                        reader.Close();
+                        using (StreamReader reader = new StreamReader(configFilePath))
+                        {
+                            doc = new XmlDocument();
+                            // A null resolver keeps the loader from fetching external DTDs or entities
+                            // referenced by the file.
+                            doc.XmlResolver = null;
+                            doc.Load(reader);
+                            reader.Close();
+                        }
                     }
                     catch (Exception e)
                     {

@@ -867,11 +867,13 @@ namespace FastFormatter
             {
                 try
                 {
-                    StreamReader stream = new StreamReader(fullSettingsFileName);
-                    document = new XmlDocument();
-                    document.XmlResolver = null;
-                    document.Load(stream);
-                    stream.Close();
+                    using (StreamReader stream = new StreamReader(fullSettingsFileName))
+                    {
+                        document = new XmlDocument();
+                        document.XmlResolver = null;
+                        document.Load(stream);
+                        stream.Close();
+                    }
                 }
                 catch (Exception)
                 {

@@ -1,7 +1,9 @@
 namespace FastFormatter
 {
     using System;
+    using System.Globalization;
     using System.IO;
+    using System.Text;
     using System.Text.RegularExpressions;
 
     /// <summary>
@@ -10,6 +12,7 @@ namespace FastFormatter
     internal class Header
     {
         private string statusMessage;
+        private Encoding fileEncoding;
 
         internal Header()
         {
@@ -32,7 +35,7 @@ namespace FastFormatter
                 string fileText = this.GetFileText(fileName);
                 Match match = FindMatch(fileText);
 
-                using (StreamWriter stream = File.CreateText(fileName))
+                using (StreamWriter stream = new StreamWriter(fileName, false, this.fileEncoding))
                 {
                     if (match.Success)
                     {
@@ -128,9 +131,21 @@ namespace FastFormatter
             {
                 if (File.Exists(fileName))
                 {    
-                    using (StreamReader stream = File.OpenText(fileName))
+                    // Text that is not UTF-8 is read in the ANSI code page; Insert writes the file
+                    // back in the encoding it was read in.
+                    this.fileEncoding = new UTF8Encoding(false, true);
+                    try
+                    {
+                        File.ReadAllText(fileName, this.fileEncoding);
+                    }
+                    catch (DecoderFallbackException)
+                    {
+                        this.fileEncoding = Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.ANSICodePage);
+                    }
+                    using (StreamReader stream = new StreamReader(fileName, this.fileEncoding, true))
                     {
                         text = stream.ReadToEnd();
+                        this.fileEncoding = stream.CurrentEncoding;
                         stream.Close();
                     }
                 }

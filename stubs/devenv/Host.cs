@@ -101,9 +101,25 @@ namespace DevEnv
             {
                 this.workspace = new Microsoft.CodeAnalysis.AdhocWorkspace();
             }
-            string text = File.ReadAllText(document.FullName);
+            // As Visual Studio's editor does, a file that is not UTF-8 is read in the ANSI code page,
+            // and the file is written back in the encoding it was read in.
+            System.Text.Encoding encoding = new System.Text.UTF8Encoding(false, true);
+            try
+            {
+                File.ReadAllText(document.FullName, encoding);
+            }
+            catch (System.Text.DecoderFallbackException)
+            {
+                encoding = System.Text.Encoding.GetEncoding(System.Globalization.CultureInfo.CurrentCulture.TextInfo.ANSICodePage);
+            }
+            string text;
+            using (StreamReader reader = new StreamReader(document.FullName, encoding, true))
+            {
+                text = reader.ReadToEnd();
+                encoding = reader.CurrentEncoding;
+            }
             Microsoft.CodeAnalysis.SyntaxNode root = Microsoft.CodeAnalysis.Formatting.Formatter.Format(CSharpSyntaxTree.ParseText(text).GetRoot(), this.workspace);
-            File.WriteAllText(document.FullName, root.ToFullString());
+            File.WriteAllText(document.FullName, root.ToFullString(), encoding);
         }
         #endregion
 

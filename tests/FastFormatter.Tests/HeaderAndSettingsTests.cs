@@ -36,6 +36,20 @@ namespace FastFormatter.Tests
         }
 
         [Fact]
+        public void AFileInTheAnsiCodePageKeepsItsBytes()
+        {
+            string folder = TestSupport.NewFolder() + Path.DirectorySeparatorChar;
+            string file = NewFile(folder, "");
+            System.Text.Encoding ansi = System.Text.Encoding.GetEncoding(1252);
+            File.WriteAllText(file, "// caf\u00E9\n", ansi);
+            Settings.RegExpressionFlag = false;
+            Settings.HeaderTemplate = "File: [FileName]";
+
+            Assert.True(new Header().Insert(file, folder));
+            Assert.Equal("// <fileheader>\r\n// File: H.cs\r\n// </fileheader>\r\n// caf\u00E9\n", File.ReadAllText(file, ansi));
+        }
+
+        [Fact]
         public void TheUserRegularExpressionFindsAnotherHeader()
         {
             string folder = TestSupport.NewFolder() + Path.DirectorySeparatorChar;
