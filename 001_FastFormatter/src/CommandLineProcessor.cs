@@ -323,7 +323,7 @@ namespace FastFormatter
                     // Check for subprojects                
                     if (project.ProjectItems != null)
                     {
-                        AddSubProjcts(project.ProjectItems);
+                        AddSubProjects(project.ProjectItems);
                     }
                 }
             }
@@ -332,7 +332,7 @@ namespace FastFormatter
         /// <summary>
         /// Recursion descends through nested containers; items with no SubProject are ignored.
         /// </summary>
-        private void AddSubProjcts(ProjectItems projectItems)
+        private void AddSubProjects(ProjectItems projectItems)
         {
             foreach (ProjectItem projectItem in projectItems)
             {
@@ -347,7 +347,7 @@ namespace FastFormatter
                     {
                         if (subProject.ProjectItems != null)
                         {
-                            AddSubProjcts(subProject.ProjectItems);
+                            AddSubProjects(subProject.ProjectItems);
                         }
                     }
                 }

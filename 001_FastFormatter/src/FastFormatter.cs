@@ -86,7 +86,7 @@ namespace FastFormatter
             // Booleans are stored as "True"/"False". ReadSettings compares to "True" exactly.
             XmlText insertHeaderText = settingsDocument.CreateTextNode(Settings.InsertHeaderFlag.ToString());
             XmlCDataSection cdataRegExpression = settingsDocument.CreateCDataSection(Settings.HeaderRegExpression);
-            XmlText regExpressionText = settingsDocument.CreateTextNode(Settings.RegExpressionFlag.ToString());
+            XmlText useRegularExpressionText = settingsDocument.CreateTextNode(Settings.RegExpressionFlag.ToString());
 
             root.AppendChild(headerElement);
             root.AppendChild(insertHeaderElement);
@@ -96,7 +96,7 @@ namespace FastFormatter
             headerElement.AppendChild(cdataHeader);
             insertHeaderElement.AppendChild(insertHeaderText);
             regularExpressionElement.AppendChild(cdataRegExpression);
-            useRegularExpressionElement.AppendChild(regExpressionText);
+            useRegularExpressionElement.AppendChild(useRegularExpressionText);
 
             settingsDocument.Save(fullSettingsFileName);
         }
@@ -158,7 +158,7 @@ namespace FastFormatter
         {
             // Splits 80 percent among the projects. For example, 3 projects gives 80 / 3 = 26
             // each, in integer math.
-            statusBarBlock = SetStatusBarBlock(Settings.SelectedProjectArrayIndices.Count);
+            statusBarBlock = GetStatusBarBlock(Settings.SelectedProjectArrayIndices.Count);
 
             for (int i = 0; i < Settings.SelectedProjectArrayIndices.Count; i++)
             {
@@ -554,7 +554,7 @@ namespace FastFormatter
         /// 80 is the span between the 10 percent used for closing windows and the 90 percent at
         /// which reopening starts.
         /// </summary>
-        private int SetStatusBarBlock(int count)
+        private int GetStatusBarBlock(int count)
         {
             if (count > 0)
             {

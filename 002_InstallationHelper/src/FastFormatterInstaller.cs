@@ -39,8 +39,8 @@ namespace InstallationHelper
             base.Install(stateSaver);
 
             string xmlFullPath = UpdateLocationInAddinXmlFile();
-            string certFinalLocation = GetVSDirectoryForAddinXmlFile(IsInstallForEverybody());
-            string addinXmlNewLocation = CopyFile(xmlFullPath, certFinalLocation);
+            string addinXmlFolder = GetVSDirectoryForAddinXmlFile(IsInstallForEverybody());
+            string addinXmlNewLocation = CopyFile(xmlFullPath, addinXmlFolder);
 
             // Uninstall reads this same key to find the copy to delete.
             stateSaver.Add(AddinXmlFileLocation, addinXmlNewLocation);
