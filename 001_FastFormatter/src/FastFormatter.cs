@@ -664,8 +664,8 @@ namespace FastFormatter
         /// </summary>
         private bool IsFolder(string vsProjectItemKind)
         {
-            return (vsProjectItemKind == "{6BB5F8EF-4483-11D3-8BCF-00C04F8EC28C}" ||
-                vsProjectItemKind == "{6BB5F8F0-4483-11D3-8BCF-00C04F8EC28C}");
+            return (vsProjectItemKind == Constants.vsProjectItemKindPhysicalFolder ||
+                vsProjectItemKind == Constants.vsProjectItemKindVirtualFolder);
         }
 
         internal event ProcessStatusChangeHandler OnProcessStatusChange;
