@@ -194,7 +194,7 @@ namespace FastFormatter
         {
             foreach (object obj in selectedProjectArray)
             {
-                if (projectName.Equals((string)obj))
+                if (projectName.Equals(obj))
                 {
                     // Removing during foreach is only sound because the method returns right
                     // after.

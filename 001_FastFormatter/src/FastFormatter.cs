@@ -807,7 +807,7 @@ namespace FastFormatter
                 {
                     try
                     {
-                        Regex rx = new Regex(headerRegExpression, RegexOptions.Compiled | RegexOptions.Multiline);
+                        new Regex(headerRegExpression, RegexOptions.Compiled | RegexOptions.Multiline);
                     }
                     catch
                     {

@@ -107,8 +107,7 @@ namespace FastFormatter
             if (text.EndsWith("\r\n"))
                 text = text.Remove(text.LastIndexOf("\r\n"));
 
-            string headerText = String.Format("// <fileheader>\r\n{0}\r\n// </fileheader>\r\n", text);
-            return headerText;
+            return String.Format("// <fileheader>\r\n{0}\r\n// </fileheader>\r\n", text);
         }
 
         private static string ReplaceKeywords(string fileName, string projectPath)

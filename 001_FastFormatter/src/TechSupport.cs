@@ -81,7 +81,7 @@ namespace FastFormatter
 		{
 			try
 			{
-                Process p = Process.Start("IExplore.exe", fileOrURL);
+                Process.Start("IExplore.exe", fileOrURL);
 			}
             catch
             {
